@@ -84,6 +84,22 @@ public partial class CYahooCategory : IDisposable
     /// </summary>
     protected CYahooCategory m_pParent = null;
 
+    /// <summary>
+    /// コンストラクター
+    /// </summary>
+    /// <param name="nCategoryId">カテゴリID（-1 = 未設定、0 = 全てのカテゴリ）</param>
+    /// <param name="pParent">親カテゴリ情報（ルートはnull）</param>
+    public CYahooCategory(int nCategoryId, CYahooCategory pParent)
+    {
+        m_nCategoryId = nCategoryId;
+        m_pParent = pParent;
+        m_aryChildren = new List<CYahooCategory>();
+
+        // The root of all categories has its name before anything is fetched.
+        if (0 == nCategoryId)
+            m_strCategoryName = "全てのカテゴリ";
+    }
+
 	/// <summary>
     /// オブジェクトの終了化
     /// </summary>

@@ -12,6 +12,21 @@ public class CYahooSoapThread : CYahooThreadBase
 	protected string m_strXmlData;
 	protected CYahooCategory m_pCategory;
 
+	#region Constructor
+	/// <summary>
+	/// nRootCategoryId is -1 for a single fetch, else the top category of a bulk fetch.
+	/// </summary>
+	public CYahooSoapThread(int nCategoryId, int[] aryParentIdPath, int nRootCategoryId)
+	{
+		m_nCategoryId = nCategoryId;
+		m_aryParentIdPath = aryParentIdPath;
+		m_nRootCategoryId = nRootCategoryId;
+		m_strXmlData = "";
+		m_pCategory = null;
+		return;
+	}
+	#endregion
+
 	public int GetRootCategoryId()
 	{
 		return m_nRootCategoryId;

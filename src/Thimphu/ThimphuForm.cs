@@ -350,7 +350,7 @@ namespace Thimphu
             }
             else
             {
-                int n = strText.LastIndexOf('\\');
+                int n = strText.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 if (0 <= n)
                     strText = strText.Substring(n + 1);
             }
