@@ -17,16 +17,17 @@ public abstract class CYahooThreadBase : CMyThread
 	#endregion
 
 	/// <summary>
-	/// Aborting the request first makes a blocking GetResponse or read fail at once instead of
-	/// waiting for the timeout.
+	/// Aborting the request makes a blocking GetResponse or read fail at once instead of waiting
+	/// for the timeout. The cancellation is marked before that, so the failing thread already
+	/// counts as cancelled rather than as a communication error.
 	/// </summary>
 	public override void CancelThread()
 	{
+		base.CancelThread();
 		if ( null != m_pRequest )
 		{
 			m_pRequest.Abort();
 		}
-		base.CancelThread();
 		return;
 	}
 
