@@ -6,7 +6,7 @@ using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
-// Jobs 1 to 7: the main window's list, search page, document file and settings, through the
+// Jobs 1 to 8: the main window's list, search page, document file and settings, through the
 // classes the window joins.
 public class MainWindowTests
 {
@@ -202,5 +202,18 @@ public class MainWindowTests
         Assert.Empty(listView.Items);
         Assert.False(list.LoadFromTheFile(new BinaryReader(new MemoryStream(new byte[] { 1, 2, 3, 4, 0, 0, 0, 0 }))));
         Assert.Empty(listView.Items);
+    }
+
+    [Fact]
+    public void AboutBoxShowsTheProgramVersionAndClosesWithOk()
+    {
+        using (Thimphu.DlgAbout about = new Thimphu.DlgAbout())
+        {
+            string strText = "";
+            foreach (Control control in about.Controls)
+                strText += control.Text + "|";
+            Assert.Contains("Thimphu バージョン " + typeof(Thimphu.DlgAbout).Assembly.GetName().Version, strText);
+            Assert.Equal(DialogResult.OK, ((Button)about.AcceptButton).DialogResult);
+        }
     }
 }
