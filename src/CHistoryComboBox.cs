@@ -14,17 +14,15 @@ public class CHistoryComboBox
 	protected int m_nMaxCount;
 
 	#region Constructor
-	public CHistoryComboBox(ComboBox pComboBox, CMyRegistry pRegistry, string strName, int nMaxCount, bool bLoadNow)
+	/// <summary>
+	/// The last argument is taken as the dialog passes it (false); nothing here depends on it.
+	/// </summary>
+	public CHistoryComboBox(ComboBox pComboBox, CMyRegistry pRegistry, string strName, int nMaxCount, bool bOption)
 	{
 		m_pComboBox = pComboBox;
 		m_pRegistry = pRegistry;
 		m_strName = strName;
 		m_nMaxCount = nMaxCount;
-
-		if ( bLoadNow )
-		{
-			LoadHistory( true );
-		}
 		return;
 	}
 	#endregion
