@@ -51,8 +51,7 @@ public class CSearchList : IDisposable
 	
 	public bool LoadFromTheFile(BinaryReader reader)
 	{
-		// The old list is cleared first, so a failed load leaves it empty or partly filled, with
-		// no list items shown.
+		// The old list is cleared first, and again on failure, so a failed load leaves it empty.
 		ResetSearchList();
 
 		CSearchSetting pSetting;
@@ -79,6 +78,7 @@ public class CSearchList : IDisposable
 		}
 		catch ( Exception)
 		{
+			ResetSearchList();
 			return false;
 		}
 
@@ -172,8 +172,8 @@ public class CSearchList : IDisposable
 			int nIxList = pIndices[ n ];
 
 			CSearchSetting pSetting = (CSearchSetting)m_pListView.Items[nIxList].Tag;
-			// Matched by IsSameSetting rather than by reference, so with duplicate settings the
-			// first equal one is removed from the array.
+			// Matched by reference, so with duplicate settings the item's own one is removed from
+			// the array.
 			int nIxSetting = findSetting( pSetting );
 
 			// Really delete it.
@@ -206,7 +206,7 @@ public class CSearchList : IDisposable
 	{
 		for ( int n=0; n<m_arySettings.Count; n ++ )
 		{
-			if ( pSetting.IsSameSetting( m_arySettings[n] ) )
+			if ( object.ReferenceEquals( pSetting, m_arySettings[n] ) )
 			{
 				return n;
 			}

@@ -129,6 +129,18 @@ public class MainWindowTests
         Assert.Equal(2, listView.Items.Count);
         Assert.Equal("a", listView.Items[0].SubItems[1].Text);
         Assert.Equal("c", listView.Items[1].SubItems[1].Text);
+
+        // Of two equal conditions the selected one goes, so an edit of the one left is saved.
+        list.AddSearchSetting(Setting("a", Camera()));
+        listView.SelectedItems.Clear();
+        listView.Items[2].Selected = true;
+        list.DeleteSelectedItems();
+        list.SetSearchSetting(0, Setting("z", Camera()));
+        MemoryStream stream = new MemoryStream();
+        list.SaveToTheFile(new BinaryWriter(stream));
+        stream.Position = 0;
+        list.LoadFromTheFile(new BinaryReader(stream));
+        Assert.Equal("z", list.GetSearchSetting(0).GetKeywordsAnd());
     }
 
     [Fact]
@@ -193,6 +205,7 @@ public class MainWindowTests
         ListView listView = NewListView();
         CSearchList list = new CSearchList(listView);
         list.AddSearchSetting(Setting("a", Camera()));
+        list.AddSearchSetting(Setting("b", Camera()));
         MemoryStream stream = new MemoryStream();
         list.SaveToTheFile(new BinaryWriter(stream));
         byte[] aryCut = new byte[stream.Length - 3];
@@ -200,8 +213,24 @@ public class MainWindowTests
 
         Assert.False(list.LoadFromTheFile(new BinaryReader(new MemoryStream(aryCut))));
         Assert.Empty(listView.Items);
+        MemoryStream saved = new MemoryStream();
+        list.SaveToTheFile(new BinaryWriter(saved));
+        Assert.Equal(0, BitConverter.ToInt32(saved.ToArray(), 4));
         Assert.False(list.LoadFromTheFile(new BinaryReader(new MemoryStream(new byte[] { 1, 2, 3, 4, 0, 0, 0, 0 }))));
         Assert.Empty(listView.Items);
+
+        // Reopened at start, the cut file does not stay the document that a save would overwrite.
+        string strFile = Path.Combine(TestSupport.NewFolder(), "cut.thp");
+        File.WriteAllBytes(strFile, aryCut);
+        CMyRegistry pRegistry = TestSupport.NewRegistry();
+        pRegistry.WriteProfileString("RecentFileList", "1", strFile);
+        using (TestThimphuForm form = new TestThimphuForm(pRegistry))
+        {
+            form.Show();
+            Assert.Equal("Thimphu - 新規", form.Text);
+            form.Close();
+        }
+        Assert.Equal("", pRegistry.GetProfileString("RecentFileList", "1", "x"));
     }
 
     [Fact]
@@ -215,5 +244,14 @@ public class MainWindowTests
             Assert.Contains("Thimphu バージョン " + typeof(Thimphu.DlgAbout).Assembly.GetName().Version, strText);
             Assert.Equal(DialogResult.OK, ((Button)about.AcceptButton).DialogResult);
         }
+    }
+}
+
+// The main window with settings of the tests' own.
+class TestThimphuForm : Thimphu.ThimphuForm
+{
+    public TestThimphuForm(CMyRegistry pRegistry)
+    {
+        m_pRegistry = pRegistry;
     }
 }

@@ -292,17 +292,24 @@ namespace Thimphu
             try
             {
                 // FileMode.Open throws when the file is gone, such as a moved recent file. The
-                // catch reports it and returns false.
+                // catch reports it and returns false. A file that fails to load does not stay the
+                // document, so a save asks for a name instead of overwriting it.
                 using (BinaryReader reader = new BinaryReader(File.Open(m_strDocFileName, FileMode.Open)))
                 {
-                    m_pSearchList.LoadFromTheFile(reader);
+                    if (!m_pSearchList.LoadFromTheFile(reader))
+                        m_strDocFileName = "";
                     reader.Close();
                 }
             }
             catch (System.Exception e)
             {
+                m_strDocFileName = "";
                 System.Windows.Forms.MessageBox.Show(e.Message);
                 return false;
+            }
+            finally
+            {
+                onChangeDocFileName();
             }
             return true;
         }
