@@ -84,6 +84,11 @@ public class CTreeBuilder
         }
         else
         {
+            // A placeholder shown before the children arrived is dropped first.
+            if (0 < pTreeNode.Nodes.Count && null == pTreeNode.Nodes[0].Tag)
+            {
+                pTreeNode.Nodes.Clear();
+            }
             int i = 0;
             CYahooCategory pChildCategory;
             if (0 < pCategory.NumChildren())
@@ -108,9 +113,12 @@ public class CTreeBuilder
 
     public TreeNode UpdateTreeNodeByThread(CYahooSoapThread pThread)
     {
-        // The thread's full id path must lead to an existing node, because the result is
-        // dereferenced without a null check.
+        // A thread whose node went away, such as by a reset above it, changes nothing.
         TreeNode pTreeNode = findTreeNodeSub(m_treeCategory.Nodes, pThread.GetFullCategoryIdPath(), 0);
+        if (null == pTreeNode)
+        {
+            return null;
+        }
 
         if (null != pTreeNode.Parent)
         {
@@ -155,7 +163,8 @@ public class CTreeBuilder
 
     public CYahooCategory FindCategory(CYahooSoapThread pThread)
     {
-        return (CYahooCategory)(findTreeNodeSub(m_treeCategory.Nodes, pThread.GetFullCategoryIdPath(), 0).Tag);
+        TreeNode pTreeNode = findTreeNodeSub(m_treeCategory.Nodes, pThread.GetFullCategoryIdPath(), 0);
+        return (null == pTreeNode) ? null : (CYahooCategory)(pTreeNode.Tag);
     }
 
     public TreeNode SetCheckCategory(int nCategoryId)
@@ -293,18 +302,16 @@ public class CTreeBuilder
             int i;
             for (i = 0; true; ++i)
             {
-                // Returns null only when a level has no children; when children exist but none
-                // match, i runs past the end of the collection.
-                if (0 == pNodes.Count)
+                // Returns null when no child of a level matches, or the level has none.
+                if (i >= pNodes.Count)
                 {
                     return null;
                 }
 
-                // This overload casts Tag without a null check, so a placeholder in a searched
-                // level would make the id comparison fail.
+                // A placeholder in a searched level matches no id.
                 CYahooCategory pThreadTag =
                     (CYahooCategory)(pNodes[i].Tag);
-                if (aryCategoryIdPath[nNestLevel] == pThreadTag.CategoryId())
+                if (null != pThreadTag && aryCategoryIdPath[nNestLevel] == pThreadTag.CategoryId())
                 {
                     break;
                 }

@@ -97,6 +97,13 @@ public class CategoryFetchTests : IClassFixture<StubFixture>
                 Assert.True(CategoryOf(node).IsCanceled());
                 Assert.Equal("コンピュータ(11,219) (通信取消)", node.Text);
                 Assert.Equal("???", node.Nodes[0].Text);
+
+                // A fetch whose category is reset away under it ends and leaves the tree alone.
+                Child(form.Tree.Nodes[0], 3).Expand();
+                form.Reset(form.Tree.Nodes[0]);
+                form.Stop();
+                TestSupport.PumpUntil(() => 0 == form.Fetches);
+                Assert.Equal(new[] { "???" }, new[] { form.Tree.Nodes[0].Nodes[0].Text });
             }
             finally
             {
@@ -122,6 +129,10 @@ public class CategoryFetchTests : IClassFixture<StubFixture>
             Assert.True(CategoryOf(Child(node2, 23)).IsComplete());
             Assert.True(CategoryOf(Child(root, 1)).IsNotYet());
             Assert.True(CategoryOf(Child(root, 3)).IsNotYet());
+
+            // Asked again, with nothing left to fetch below it, the bulk fetch ends at once.
+            form.BulkFetch(node2);
+            Assert.False(form.BulkFetchRunning);
         }
     }
 

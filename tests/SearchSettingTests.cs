@@ -32,6 +32,21 @@ public class SearchSettingTests
     }
 
     [Fact]
+    public void ChildrenMergedUnderThePlaceholderReplaceIt()
+    {
+        TreeView tree = new TreeView();
+        CTreeBuilder builder = new CTreeBuilder(tree, new CheckBox(), TestSupport.NewRegistry());
+        CYahooCategory pRoot = new CYahooCategory(0, null);
+        TreeNode root = builder.AddTreeNode(null, pRoot);
+        Assert.Equal("???", root.Nodes[0].Text);
+
+        pRoot.MergeCategory(TestSupport.Category(0, "オークション", "", "<categoryID>2</categoryID><categoryName>家電</categoryName>"));
+        builder.UpdateTreeNode(root);
+        Assert.Equal(new[] { "家電" }, new[] { root.Nodes[0].Text });
+        Assert.Single(root.Nodes);
+    }
+
+    [Fact]
     public void EditingAConditionChecksItsCategoriesAndOkTakesIt()
     {
         CMyRegistry pRegistry = TestSupport.NewRegistry();

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
@@ -50,10 +51,29 @@ static class TestSupport
             Thread.Sleep(10);
         }
     }
+
+    // Gives the next message box of this thread the answer, as the user's click would.
+    public static void AnswerMessageBox(DialogResult answer)
+    {
+        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+        timer.Interval = 50;
+        timer.Tick += (sender, args) =>
+        {
+            foreach (Form form in Application.OpenForms)
+            {
+                if (form.Modal)
+                {
+                    timer.Dispose();
+                    form.DialogResult = answer;
+                    return;
+                }
+            }
+        };
+        timer.Start();
+    }
 }
 
-// The search condition dialog with its protected steps opened for the tests; what a button does
-// behind its Yes/No question is called directly.
+// The search condition dialog with its protected steps opened for the tests.
 class TestSearchSettingForm : Thimphu.SearchSettingForm
 {
     public TestSearchSettingForm(CMyRegistry pRegistry, CSearchSetting pSetting) : base(pRegistry, pSetting)
@@ -64,19 +84,31 @@ class TestSearchSettingForm : Thimphu.SearchSettingForm
 
     public bool BulkFetchRunning { get { return 0 < m_aryRefreshCategories.Count; } }
 
+    // The fetches the thread manager still holds; each goes once its completion is handled.
+    public int Fetches
+    {
+        get
+        {
+            FieldInfo field = typeof(CYahooThreadManager).GetField("m_aryThreads", BindingFlags.NonPublic | BindingFlags.Instance);
+            return ((System.Collections.ICollection)field.GetValue(m_pThreads)).Count;
+        }
+    }
+
+    // Selects the category and answers Yes to the button's question.
     public void BulkFetch(TreeNode pTreeNode)
     {
-        int nRootCategoryId = ((CYahooCategory)pTreeNode.Tag).CategoryId();
-        m_aryRefreshCategories.Add(nRootCategoryId);
-        Assert.True(beginSoapThread(pTreeNode, nRootCategoryId));
+        Tree.SelectedNode = pTreeNode;
+        TestSupport.AnswerMessageBox(DialogResult.Yes);
+        myOnRefreshCategory();
     }
 
     public void Stop() { myOnStopComm(); }
 
     public void Reset(TreeNode pTreeNode)
     {
-        ((CYahooCategory)pTreeNode.Tag).ResetStatus();
-        m_pTreeBuilder.ResetTreeNode(pTreeNode);
+        Tree.SelectedNode = pTreeNode;
+        TestSupport.AnswerMessageBox(DialogResult.Yes);
+        myOnResetCategory();
     }
 
     public void PressOk() { myOnOK(); }

@@ -561,8 +561,12 @@ namespace Thimphu
 			}
 
 			//	カテゴリ情報の取得結果にスレッド完了を通知
+			// The category is gone when a reset above it removed its node.
 			CYahooCategory pCategory = m_pTreeBuilder.FindCategory( pThread );
-			pCategory.OnEndThread( pThread );
+			if ( null != pCategory )
+			{
+				pCategory.OnEndThread( pThread );
+			}
 
 			TreeNode pTreeNode = m_pTreeBuilder.UpdateTreeNodeByThread( pThread );
 
@@ -811,13 +815,13 @@ namespace Thimphu
 				Cursor = Cursors.WaitCursor;
 
 				// A false result means this node needs no fetch, so the chain starts from its next
-				// relative under the same root.
+				// relative under the same root. With none started, the root id goes again.
 				if ( !beginSoapThread( pTreeNode, nRootCategoryId ) )
 				{ // 指定ノードまでのカテゴリは全て取得済みだった場合、下の子のノードを取得
 					TreeNode pNextRelative = m_pTreeBuilder.GetNextRelative( pTreeNode, nRootCategoryId );
-					if ( null != pNextRelative )
+					if ( null == pNextRelative || !beginSoapThread( pNextRelative, nRootCategoryId ) )
 					{
-						beginSoapThread( pNextRelative, nRootCategoryId );
+						m_aryRefreshCategories.Remove( nRootCategoryId );
 					}
 				}
 
