@@ -864,11 +864,12 @@ public partial class CYahooCategory : IDisposable
     /// <returns>デコード結果文字列入り</returns>
     protected static string decodeHtml(string strText) 
     {
-        // Only these four entities are replaced; any other entity is left as written.
-        strText = strText.Replace("&amp;", "&");
+        // Only these four entities are replaced; any other entity is left as written. &amp; goes
+        // last, so the text it leaves is not decoded a second time.
         strText = strText.Replace("&lt;", "<");
         strText = strText.Replace("&gt;", ">");
         strText = strText.Replace("&quot;", "\"");
+        strText = strText.Replace("&amp;", "&");
 
         return strText;
     }

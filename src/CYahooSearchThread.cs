@@ -25,15 +25,14 @@ public class CYahooSearchThread : CYahooThreadBase
 								string strKeywordsOr,
 								string strKeywordsNot)
 	{
-		// Keywords are inserted without URL encoding, so characters such as & or = inside them
-		// change the form fields.
+		// Keywords are URL-encoded in EUC-JP, so characters such as & or = stay inside their field.
 		string postData = string.Format( "p={0}" + 
 										"&orp={1}" +
 										"&norp={2}" +
 										"&alocale=0jp&acc=jp&other_cat={3}",
-										strKeywordsAnd,
-										strKeywordsOr,
-										strKeywordsNot,
+										System.Web.HttpUtility.UrlEncode( strKeywordsAnd, Encoding.GetEncoding("euc-jp") ),
+										System.Web.HttpUtility.UrlEncode( strKeywordsOr, Encoding.GetEncoding("euc-jp") ),
+										System.Web.HttpUtility.UrlEncode( strKeywordsNot, Encoding.GetEncoding("euc-jp") ),
 										nCategoryId );
 
 		// The post body is converted with EUC-JP, matching the charset named in the content type.

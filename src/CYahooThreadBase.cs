@@ -24,9 +24,11 @@ public abstract class CYahooThreadBase : CMyThread
 	public override void CancelThread()
 	{
 		base.CancelThread();
-		if ( null != m_pRequest )
+		// Read once, as doPost may clear the field on the worker thread meanwhile.
+		WebRequest pRequest = m_pRequest;
+		if ( null != pRequest )
 		{
-			m_pRequest.Abort();
+			pRequest.Abort();
 		}
 		return;
 	}

@@ -115,10 +115,13 @@ public class CYahooThreadManager : IDisposable
 	{
 		if ( disposing )
 		{
-			if ( m_aryThreads is IDisposable )
+			// Threads still registered are cancelled and disposed with the manager.
+			foreach ( CYahooThreadBase pThread in m_aryThreads )
 			{
-				((IDisposable)m_aryThreads).Dispose();
+				pThread.CancelThread();
+				pThread.Dispose();
 			}
+			m_aryThreads.Clear();
 		}
 		else
 		{
