@@ -5,7 +5,7 @@ public static class CArrayUtil
 	/// <summary>
 	/// Returns a new array holding the first array's items, then the second's.
 	/// </summary>
-	public static byte[] SweeteningAdd(byte[] aryFirst, byte[] arySecond)
+	public static byte[] Concat(byte[] aryFirst, byte[] arySecond)
 	{
 		byte[] aryResult = new byte[ aryFirst.Length + arySecond.Length ];
 		Buffer.BlockCopy( aryFirst, 0, aryResult, 0, aryFirst.Length );

@@ -18,7 +18,7 @@ public class CTempFolderKeeper : IDisposable
     {
         if (0 < m_strTempFolder.Length)
         {
-            Module1.ea(m_strTempFolder);
+            Module1.DeleteFolder(m_strTempFolder);
             m_strTempFolder = "";
         }
     }
@@ -29,7 +29,7 @@ public class CTempFolderKeeper : IDisposable
         // this instance.
         if (0 < m_strTempFolder.Length)
         {
-            Module1.ea(m_strTempFolder);
+            Module1.DeleteFolder(m_strTempFolder);
             m_strTempFolder = "";
         }
         string path = "";
@@ -52,7 +52,7 @@ public class CTempFolderKeeper : IDisposable
     {
         if (0 < m_strTempFolder.Length)
         {
-            Module1.ea(m_strTempFolder);
+            Module1.DeleteFolder(m_strTempFolder);
             m_strTempFolder = "";
         }
     }
@@ -93,7 +93,7 @@ public class CTempFolderKeeper : IDisposable
             // The path is cleared after removal, so a second Dispose does nothing.
             if (0 < m_strTempFolder.Length)
             {
-                Module1.ea(m_strTempFolder);
+                Module1.DeleteFolder(m_strTempFolder);
                 m_strTempFolder = "";
             }
         }

@@ -86,7 +86,7 @@ public abstract class CYahooThreadBase : CMyThread
 					break;
 				}
 				
-				aryReceived = CArrayUtil.SweeteningAdd( aryReceived, aryData );
+				aryReceived = CArrayUtil.Concat( aryReceived, aryData );
 			}
 		}
 		catch ( Exception ex )
