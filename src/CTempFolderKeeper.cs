@@ -22,7 +22,6 @@ public class CTempFolderKeeper : IDisposable
             m_strTempFolder = "";
         }
     }
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     public bool CreateTempFolder()
     {
         // Any existing folder is removed first, so each call leaves at most one folder owned by
@@ -32,21 +31,13 @@ public class CTempFolderKeeper : IDisposable
             Module1.DeleteFolder(m_strTempFolder);
             m_strTempFolder = "";
         }
-        string path = "";
-        bool result;
-        {
-            {
-                // GetTempFileName creates a unique empty file; deleting it and creating a
-                // directory under the same path reuses that unique name for the folder.
-                path = System.IO.Path.GetTempFileName();
-                System.IO.File.Delete(path);
-                System.IO.Directory.CreateDirectory(path);
-                m_strTempFolder = path;
-                if (0 != path.Length) result = true;
-                else result = false;
-            }
-        }
-        return result;
+        // GetTempFileName creates a unique empty file; deleting it and creating a directory under
+        // the same path reuses that unique name for the folder.
+        string path = System.IO.Path.GetTempFileName();
+        System.IO.File.Delete(path);
+        System.IO.Directory.CreateDirectory(path);
+        m_strTempFolder = path;
+        return 0 != path.Length;
     }
     public void RemoveTempFolder()
     {
@@ -56,16 +47,10 @@ public class CTempFolderKeeper : IDisposable
             m_strTempFolder = "";
         }
     }
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     public bool IsCreated()
     {
-        bool result;
-        {
-            // An empty path is the marker for no folder.
-            if (0 != m_strTempFolder.Length) result = true;
-            else result = false;
-        }
-        return result;
+        // An empty path is the marker for no folder.
+        return 0 != m_strTempFolder.Length;
     }
     public string GetFolder()
     {
@@ -81,12 +66,12 @@ public class CTempFolderKeeper : IDisposable
             // together with the second-resolution timestamp, a repeat is caught by the existence
             // check below.
             string fileName = String.Format("{0:D4}{1:D2}{2:D2}_{3:D2}{4:D2}{5:D2}_{6:D4}{7}", now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second, ++m_nFileNo % 10000, strExt);
-            path = (System.IO.Path.Combine(m_strTempFolder, fileName));
+            path = System.IO.Path.Combine(m_strTempFolder, fileName);
         }
         while (System.IO.File.Exists(path));
         return path;
     }
-    protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
         if (disposing)
         {
