@@ -33,7 +33,7 @@ public class CTreeBuilder
 
     public TreeNode AddTreeNode(TreeNodeCollection pNodesParent, CYahooCategory pCategory)
     {
-        TreeNode to;
+        TreeNode pNewNode;
 
 
         m_treeCategory.BeginUpdate();
@@ -42,14 +42,14 @@ public class CTreeBuilder
         {
             pNodesParent = m_treeCategory.Nodes;
         }
-        to = new TreeNode("");
-        to.Tag = pCategory;
-        pNodesParent.Add(to);
-        UpdateTreeNode(to);
+        pNewNode = new TreeNode("");
+        pNewNode.Tag = pCategory;
+        pNodesParent.Add(pNewNode);
+        UpdateTreeNode(pNewNode);
 
         m_treeCategory.EndUpdate();
 
-        return to;
+        return pNewNode;
     }
 
     public void UpdateTreeNode(TreeNode pTreeNode)
@@ -66,8 +66,8 @@ public class CTreeBuilder
         pTreeNode.Text = pCategory.ToStringForTreeNode(
             m_bCategoryDetail);
 
-        Color cstrColor = pCategory.GetColorForTreeNode();
-        pTreeNode.ForeColor = cstrColor;
+        Color color = pCategory.GetColorForTreeNode();
+        pTreeNode.ForeColor = color;
 
         // 下位カテゴリ情報がなくて、リトライ不能な場合	＜－ カテゴリ情報リストが空だったら
         if (0 == pCategory.NumChildren())
@@ -169,19 +169,19 @@ public class CTreeBuilder
 
     public TreeNode SetCheckCategory(int nCategoryId)
     {
-        TreeNode to = findTreeNodeSub(m_treeCategory.Nodes, nCategoryId);
-        if (null == to)
+        TreeNode pTreeNode = findTreeNodeSub(m_treeCategory.Nodes, nCategoryId);
+        if (null == pTreeNode)
         {
             return null;
         }
-        to.Checked = true;
-        if (null != to.Parent)
+        pTreeNode.Checked = true;
+        if (null != pTreeNode.Parent)
         {
-            to.Parent.Expand();
-            ExpandParentTreeNodes(to.Parent);
+            pTreeNode.Parent.Expand();
+            ExpandParentTreeNodes(pTreeNode.Parent);
         }
 
-        return to;
+        return pTreeNode;
     }
 
     public void ExpandParentTreeNodes(TreeNode pTreeNode)
@@ -249,15 +249,15 @@ public class CTreeBuilder
     {
         Debug.Assert(1 == m_treeCategory.Nodes.Count);
 
-        return (TreeNode)m_treeCategory.Nodes[0];
+        return m_treeCategory.Nodes[0];
     }
 
     protected void updateAllTreeNodes(TreeNodeCollection pNodes)
     {
-        foreach (TreeNode tyAny in pNodes)
+        foreach (TreeNode pTreeNode in pNodes)
         {
-            UpdateTreeNode(tyAny);
-            updateAllTreeNodes(tyAny.Nodes);
+            UpdateTreeNode(pTreeNode);
+            updateAllTreeNodes(pTreeNode.Nodes);
         }
     }
 
@@ -270,20 +270,20 @@ public class CTreeBuilder
         TreeNode pFound = null;
         if (0 < pNodes.Count)
         {
-            for (int i = 0; i < (int)pNodes.Count; i++)
+            for (int i = 0; i < pNodes.Count; i++)
             {
-                pFound = (TreeNode)pNodes[i];
+                pFound = pNodes[i];
                 if (pFound.Tag != null &&
                     ((CYahooCategory)(pFound.Tag)).CategoryId() == nCategoryId)
                 {
                     return pFound;
                 }
 
-                TreeNode tyAny;
-                tyAny = findTreeNodeSub(pFound.Nodes, nCategoryId);
-                if (null != tyAny)
+                TreeNode pFoundBelow;
+                pFoundBelow = findTreeNodeSub(pFound.Nodes, nCategoryId);
+                if (null != pFoundBelow)
                 {
-                    return tyAny;
+                    return pFoundBelow;
                 }
             }
         }
@@ -309,9 +309,9 @@ public class CTreeBuilder
                 }
 
                 // A placeholder in a searched level matches no id.
-                CYahooCategory pThreadTag =
+                CYahooCategory pCategory =
                     (CYahooCategory)(pNodes[i].Tag);
-                if (null != pThreadTag && aryCategoryIdPath[nNestLevel] == pThreadTag.CategoryId())
+                if (null != pCategory && aryCategoryIdPath[nNestLevel] == pCategory.CategoryId())
                 {
                     break;
                 }
@@ -354,21 +354,21 @@ public class CTreeBuilder
         if (0 < pParentNode.Nodes.Count)
         {
             // Finds this node's index by reference; a node at the last index has no next sibling.
-            while (!ReferenceEquals(pTreeNode, (TreeNode)(pParentNode.Nodes[i])))
+            while (!ReferenceEquals(pTreeNode, pParentNode.Nodes[i]))
             {
                 i++;
-                if (i >= (int)pParentNode.Nodes.Count)
+                if (i >= pParentNode.Nodes.Count)
                 {
                     break;
                 }
             }
         }
         Debug.Assert(i < pParentNode.Nodes.Count);
-        if (i >= (int)pParentNode.Nodes.Count - 1)
+        if (i >= pParentNode.Nodes.Count - 1)
         {
             return null;
         }
-        return (TreeNode)pParentNode.Nodes[i + 1];
+        return pParentNode.Nodes[i + 1];
     }
 
     protected bool isEqualCategory(TreeNode pTreeNode, int nCategoryId)
@@ -393,7 +393,7 @@ public class CTreeBuilder
         // nTopCategoryId.
         if (0 < pTreeNode.Nodes.Count)
         {
-            return (TreeNode)(pTreeNode.Nodes[0]);
+            return pTreeNode.Nodes[0];
         }
 
         // A leaf that is itself the top category has nothing below it, so the walk ends instead of
@@ -406,11 +406,11 @@ public class CTreeBuilder
             }
         }
 
-        TreeNode pSibiling;
-        pSibiling = getNextSibling(pTreeNode);
-        if (null != pSibiling)
+        TreeNode pSibling;
+        pSibling = getNextSibling(pTreeNode);
+        if (null != pSibling)
         {
-            return pSibiling;
+            return pSibling;
         }
 
         TreeNode pParent;
