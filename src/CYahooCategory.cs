@@ -601,9 +601,9 @@ public partial class CYahooCategory : IDisposable
         // 子も全部マージする
         foreach (CYahooCategory child in other.m_aryChildren) {
 
-            int nIxCategory = child.m_nCategoryId;
+            int nChildId = child.m_nCategoryId;
 
-            CYahooCategory pDestChild = findChildCategory(nIxCategory);
+            CYahooCategory pDestChild = findChildCategory(nChildId);
 
             if (null == pDestChild) {
                 pDestChild = new CYahooCategory(child.m_nCategoryId, this);
@@ -841,9 +841,7 @@ public partial class CYahooCategory : IDisposable
         // 子次第読み込む
         if (0 < nChildNum) {
 
-            // The count is only looped when positive, and the uint cast keeps the comparison
-            // unsigned.
-            for (uint i = 0; i < (uint)nChildNum; ++i) {
+            for (int i = 0; i < nChildNum; ++i) {
             
                 // Each child starts with id -1 and a parent link to this node; its real id comes
                 // from the stream on the next line.

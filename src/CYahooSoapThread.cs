@@ -51,12 +51,10 @@ public class CYahooSoapThread : CYahooThreadBase
 	
 	public int[] GetFullCategoryIdPath()
 	{
-		int nMyId = m_nCategoryId;
+		// Resize copies into a new array, so the parent path itself is left as it is.
 		int[] aryIdPath = m_aryParentIdPath;
-		int nLength = aryIdPath.Length;
-		int nNewIndex = nLength;
-		System.Array.Resize<int>( ref aryIdPath, nLength + 1 );
-		aryIdPath[ nNewIndex ] = nMyId;
+		System.Array.Resize<int>( ref aryIdPath, m_aryParentIdPath.Length + 1 );
+		aryIdPath[ m_aryParentIdPath.Length ] = m_nCategoryId;
 
 		return aryIdPath;
 	}
@@ -83,10 +81,6 @@ public class CYahooSoapThread : CYahooThreadBase
 
 			XmlElement root = doc.DocumentElement;
 			CYahooCategory.BuildFromXmlDomNode("", root, m_pCategory, 0);
-			
-			#if DEBUG
-			System.Diagnostics.Debug.Assert(true);
-			#endif
 		}
 		
 		return;

@@ -88,7 +88,7 @@ public class CYahooThreadManager : IDisposable
 				
 				if ( null != pThread )
 				{
-					((IDisposable)pThread).Dispose();
+					pThread.Dispose();
 				}
 				
 				break;

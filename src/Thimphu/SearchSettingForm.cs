@@ -51,11 +51,11 @@ namespace Thimphu
 				}
 
 				// 保存場所設定
-				string pFolder = m_pRegistry.GetProfileString( "MainSetting", "CategoryDataFolder", "" );
-				m_strCategoryFolder = pFolder;
+				string strFolder = m_pRegistry.GetProfileString( "MainSetting", "CategoryDataFolder", "" );
+				m_strCategoryFolder = strFolder;
 				// A null or empty stored folder falls back to the user's Personal (My Documents)
 				// folder.
-				if ( null == pFolder || 0 == m_strCategoryFolder.Length )
+				if ( null == strFolder || 0 == m_strCategoryFolder.Length )
 				{
 					m_strCategoryFolder = System.Environment.GetFolderPath( System.Environment.SpecialFolder.Personal );
 				}
@@ -539,8 +539,8 @@ namespace Thimphu
 		//
 		protected void	onRunWorkerComplete( object sender, RunWorkerCompletedEventArgs args )
 		{
-			CYahooSoapThread pArg = ( CYahooSoapThread )( args.Result );
-			endSoapThread( pArg );
+			CYahooSoapThread pThread = ( CYahooSoapThread )( args.Result );
+			endSoapThread( pThread );
 		}
 
 		//
@@ -777,7 +777,7 @@ namespace Thimphu
 			}
 
 			// 選択済みカテゴリの表示更新
-			(m_edtCategories as TextBoxBase).Text = m_pSearchSetting.GetDispCategories();
+			m_edtCategories.Text = m_pSearchSetting.GetDispCategories();
 		}
 
 		//
